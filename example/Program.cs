@@ -1,13 +1,18 @@
 using System;
+using System.Data.OleDb;
 using System.Diagnostics;
+using System.IO;
 
+using CommonLib;
+using CommonLib.Units;
+using CommonUtil;
 using PortCheckLib;
 
 public static class Program {
     public static int Main(string[] args) {
         int port;
         if (args.Length < 1 || !int.TryParse(args[0], out port)) {
-            Console.WriteLine("usage: dotnet run --project example -- PORT");
+            Console.WriteLine("usage: dotnet run --project example -- PORT [DATABASE]");
             return 1;
         }
 
@@ -15,6 +20,52 @@ public static class Program {
         PortCheck.ShowPortCheck();
         Console.WriteLine("TCP port {0} in use: {1}", port, PortCheck.CheckTcp(port));
         Console.WriteLine("UDP port {0} in use: {1}", port, PortCheck.CheckUdp(port));
+
+        if (args.Length >= 2) {
+            string strDBFullPath = Path.GetFullPath(args[1]);
+            if (!File.Exists(strDBFullPath)) {
+                CreateDatabase(strDBFullPath);
+                Console.WriteLine("Made {0} from LocalStorage.sql", strDBFullPath);
+            }
+            ShowDatabase(strDBFullPath);
+        }
         return 0;
+    }
+
+    // as the product's installer would: runs LocalStorage.sql one statement a command
+    public static void CreateDatabase(string strDBFullPath) {
+        string strSchema = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "LocalStorage.sql"));
+        using (OleDbConnection oleDbConnection = new OleDbConnection()) {
+            oleDbConnection.ConnectionString = "data source=" + strDBFullPath;
+            oleDbConnection.Open();
+            foreach (string strStatement in strSchema.Split(';', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)) {
+                using (OleDbCommand oleDbCommand = new OleDbCommand()) {
+                    oleDbCommand.Connection = oleDbConnection;
+                    oleDbCommand.CommandText = strStatement;
+                    oleDbCommand.ExecuteNonQuery();
+                }
+            }
+        }
+    }
+
+    static void ShowDatabase(string strDBFullPath) {
+        OLEDBAdapter adapter = new OLEDBAdapter();
+        adapter.CreateDBWithFullPath(strDBFullPath);
+
+        NetworkInfo netInfo = new NetworkInfo();
+        RET_TYPE ret = adapter.SelectStorageNetworkInfo(ref netInfo);
+        Console.WriteLine("Storage server [{0}]: remote port {1}, control port {2}, media port {3}, reserved port {4}",
+                          ret, netInfo.m_nStorageRemotePort, netInfo.m_nStorageControlPort, netInfo.m_nStorageMediaPort, netInfo.m_nReservedPort);
+        ret = adapter.SelectMasterNetworkInfo(ref netInfo);
+        Console.WriteLine("Master server [{0}]: control port {1}", ret, netInfo.m_nMasterControlPort);
+
+        User user = new User();
+        ret = adapter.SelectDefaultAdminUser(ref user);
+        Console.WriteLine("Default admin user [{0}]: UID {1}, type {2}, phone '{3}', email '{4}', permission {5}",
+                          ret, user.m_nUID, user.m_nType, user.m_strPhone, user.m_strEmail, user.m_nFuncPermission);
+
+        string strUserName = "", strPassword = "";
+        ret = adapter.SelectWindowsLogonInfo(ref strUserName, ref strPassword);
+        Console.WriteLine("Windows logon [{0}]: {1}", ret, strUserName);
     }
 }

@@ -1,0 +1,10 @@
+CREATE TABLE [WindowsLogon] ([StorageUID] INTEGER PRIMARY KEY, [ID] VARCHAR(32), [PWD] VARCHAR(32));
+CREATE TABLE [User] ([UID] INTEGER PRIMARY KEY, [Type] INTEGER, [Password] VARCHAR(128), [Phone] VARCHAR(32), [Email] VARCHAR(64), [FuncPermission] INTEGER);
+CREATE TABLE [MasterServer] ([UID] INTEGER PRIMARY KEY, [ControlPort] INTEGER);
+CREATE TABLE [StorageServer] ([UID] INTEGER PRIMARY KEY, [RemotePort] INTEGER, [ControlPort] INTEGER, [MediaPort] INTEGER);
+CREATE PROCEDURE spUpdateUser (@UID INTEGER, @Password VARCHAR(128), @Phone VARCHAR(32), @Email VARCHAR(64), @FuncPermission INTEGER) AS UPDATE [User] SET [Password] = @Password, [Phone] = @Phone, [Email] = @Email, [FuncPermission] = @FuncPermission WHERE [UID] = @UID;
+CREATE PROCEDURE spUpdateWindowsLogonToWL (@StorageUID INTEGER, @ID VARCHAR(32), @PWD VARCHAR(32)) AS UPDATE [WindowsLogon] SET [ID] = @ID, [PWD] = @PWD WHERE [StorageUID] = @StorageUID;
+INSERT INTO [WindowsLogon] ([StorageUID], [ID], [PWD]) VALUES (2, 'Administrator', '');
+INSERT INTO [User] ([UID], [Type], [Password], [Phone], [Email], [FuncPermission]) VALUES (1, 0, 'admin', '', '', 0);
+INSERT INTO [MasterServer] ([UID], [ControlPort]) VALUES (1, 9000);
+INSERT INTO [StorageServer] ([UID], [RemotePort], [ControlPort], [MediaPort]) VALUES (2, 9100, 9102, 9103);
