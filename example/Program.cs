@@ -6,13 +6,14 @@ using System.IO;
 using CommonLib;
 using CommonLib.Units;
 using CommonUtil;
+using CommonUtil.Network;
 using PortCheckLib;
 
 public static class Program {
     public static int Main(string[] args) {
         int port;
         if (args.Length < 1 || !int.TryParse(args[0], out port)) {
-            Console.WriteLine("usage: dotnet run --project example -- PORT [DATABASE]");
+            Console.WriteLine("usage: dotnet run --project example -- PORT [DATABASE [DESCRIPTION]]");
             return 1;
         }
 
@@ -28,6 +29,14 @@ public static class Program {
                 Console.WriteLine("Made {0} from LocalStorage.sql", strDBFullPath);
             }
             ShowDatabase(strDBFullPath);
+        }
+
+        if (args.Length >= 3) {
+            string strMac = "", strAddress = "", strMask = "", strGateway = "", strDns1 = "", strDns2 = "";
+            Console.WriteLine("Interface name of '{0}': {1}", args[2], NetworkSetting.GetInterfaceName(args[2]));
+            bool result = NetworkSetting.GetNetworkInfoByNICDesc(args[2], ref strMac, ref strAddress, ref strMask, ref strGateway, ref strDns1, ref strDns2);
+            Console.WriteLine("Settings [{0}]: MAC {1}, address {2}, mask {3}, gateway {4}, DNS {5} {6}",
+                              result, strMac, strAddress, strMask, strGateway, strDns1, strDns2);
         }
         return 0;
     }
