@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
-using System.Threading;
 using Xunit;
 
 using CommonUtil.Network;
@@ -27,6 +26,41 @@ public class NetworkSettingTests {
     }
 
     [Fact]
+    public void GetNetworkInfoByNICDescReadsTheFirstOfTwoMatchingCards() {
+        // ipconfig /all of a dual NIC, whose second description holds the first's
+        string strNicInfo = Path.Combine(AppContext.BaseDirectory, @"Bin\Service\nicInfo.bat");
+        string strStandIn = File.ReadAllText(strNicInfo);
+        File.WriteAllText(strNicInfo, "#!/bin/sh\ncat <<'EOF'\n" + """
+            Windows IP Configuration
+
+            Ethernet adapter LAN1:
+               Description . . . . . . . . . . . : Intel(R) 82574L Gigabit Network Connection
+               Physical Address. . . . . . . . . : 00-11-22-33-44-01
+               IPv4 Address. . . . . . . . . . . : 10.0.0.5(Preferred)
+               Subnet Mask . . . . . . . . . . . : 255.255.255.0
+               Default Gateway . . . . . . . . . : 10.0.0.1
+               DNS Servers . . . . . . . . . . . : 10.0.0.53
+
+            Ethernet adapter LAN2:
+               Description . . . . . . . . . . . : Intel(R) 82574L Gigabit Network Connection #2
+               Physical Address. . . . . . . . . : 00-11-22-33-44-02
+               IPv4 Address. . . . . . . . . . . : 192.168.1.5(Preferred)
+               Subnet Mask . . . . . . . . . . . : 255.255.0.0
+               Default Gateway . . . . . . . . . : 192.168.1.1
+               DNS Servers . . . . . . . . . . . : 192.168.1.53
+
+            EOF
+            """);
+        try {
+            string strMac = "", strAddress = "", strMask = "", strGateway = "", strDns1 = "", strDns2 = "";
+            Assert.True(NetworkSetting.GetNetworkInfoByNICDesc("Intel(R) 82574L Gigabit Network Connection", ref strMac, ref strAddress, ref strMask, ref strGateway, ref strDns1, ref strDns2));
+            Assert.Equal(("00-11-22-33-44-01", "10.0.0.5", "10.0.0.1", "10.0.0.53"), (strMac, strAddress, strGateway, strDns1));
+        } finally {
+            File.WriteAllText(strNicInfo, strStandIn);
+        }
+    }
+
+    [Fact]
     public void GetInterfaceNameFindsTheCard() {
         Assert.Equal(s_Nic.Name, NetworkSetting.GetInterfaceName(s_strDescription));
     }
@@ -35,17 +69,10 @@ public class NetworkSettingTests {
     public void SetNetworkInfoRunsNetsh() {
         File.Delete(s_strNetshLog);
         Assert.True(NetworkSetting.SetNetworkInfo(s_strDescription, "198.51.100.10", "255.255.255.0", "198.51.100.1", "203.0.113.1, 203.0.113.2"));
-
-        // the code waits for the first netsh only
-        string[] lines = new string[0];
-        for (int i = 0; i < 100 && lines.Length < 3; i++) {
-            Thread.Sleep(100);
-            lines = File.ReadAllLines(s_strNetshLog);
-        }
-        Assert.Equal(3, lines.Length);
-        Assert.Equal("interface ip set address " + s_Nic.Name + " static 198.51.100.10 255.255.255.0 198.51.100.1", lines[0]);
-        Assert.Contains("interface ip set dns " + s_Nic.Name + " static 203.0.113.1", lines);
-        Assert.Contains("interface ip add dns " + s_Nic.Name + " 203.0.113.2", lines);
+        // each netsh has run, in order, when the call returns: the add dns after the set dns that replaces the list
+        Assert.Equal(new[] { "interface ip set address " + s_Nic.Name + " static 198.51.100.10 255.255.255.0 198.51.100.1",
+                             "interface ip set dns " + s_Nic.Name + " static 203.0.113.1",
+                             "interface ip add dns " + s_Nic.Name + " 203.0.113.2" }, File.ReadAllLines(s_strNetshLog));
     }
 
     [Fact]
@@ -53,6 +80,7 @@ public class NetworkSettingTests {
         File.Delete(s_strNetshLog);
         Assert.False(NetworkSetting.SetNetworkInfo(s_strDescription, "198.51.100.10", "255.255.255.0", "", "203.0.113.1"));
         Assert.False(NetworkSetting.SetNetworkInfo(s_strDescription, "198.51.100.10\"", "255.255.255.0", "198.51.100.1", "203.0.113.1"));
+        Assert.False(NetworkSetting.SetNetworkInfo("no such card", "198.51.100.10", "255.255.255.0", "198.51.100.1", "203.0.113.1"));
         Assert.False(File.Exists(s_strNetshLog));
     }
 }

@@ -67,6 +67,7 @@ namespace CommonUtil.Network {
                                         }
                                     }
                                 }
+                                break;
                             }
                         }
                     }
@@ -103,6 +104,9 @@ namespace CommonUtil.Network {
 
             try {
                 string source_interface = GetInterfaceName(source_des);
+                if (source_interface == string.Empty) {
+                    return false;
+                }
 
                 if (!IsSafeArgument(source_interface, true) || !IsSafeArgument(ip_address, false) || !IsSafeArgument(subnet_mask, false)
                     || !IsSafeArgument(gateway, false) || !IsSafeArgument(dns, true)) {
@@ -125,11 +129,11 @@ namespace CommonUtil.Network {
                 string[] arr_dns = dns.Replace(" ", "").Split(',');
 
                 start_info.Arguments = string.Format("interface ip set dns \"{0}\" static {1}", source_interface, arr_dns[0]);
-                Process.Start(start_info);
+                Process.Start(start_info).WaitForExit();
 
                 if (arr_dns.Length >= 2) {
                     start_info.Arguments = string.Format("interface ip add dns \"{0}\" {1}", source_interface, arr_dns[1]);
-                    Process.Start(start_info);
+                    Process.Start(start_info).WaitForExit();
                 }
 
                 return true;
