@@ -122,7 +122,7 @@ namespace CommonUtil.Network {
 
                 using (Process p = Process.Start(start_info)) {
                     using (StreamReader reader = p.StandardOutput) {
-                        string result = reader.ReadToEnd();
+                        reader.ReadToEnd();
                     }
                 }
 
