@@ -9,7 +9,7 @@ namespace CommonUtil.Network {
         public static bool GetNetworkInfoByNICDesc(string nic_desc, ref string source_mac, ref string ip_address, ref string subnet_mask, ref string gateway, ref string dns1, ref string dns2) {
             try {
                 string install_path = MSLib.MSInfo.MSInfoManager.Path;
-                bool ap_get = false;
+                bool ip_address_read = false;
 
                 ProcessStartInfo start_info = new ProcessStartInfo();
                 start_info.FileName = install_path + @"Bin\Service\nicInfo.bat";
@@ -41,8 +41,8 @@ namespace CommonUtil.Network {
                                     } else if (lines[i].Contains("Physical Address") == true) {
                                         source_mac = lines[i].Replace("Physical Address", "").Replace(" ", "");
                                     } else if (lines[i].Contains("IPv4 Address") == true) {
-                                        if (ap_get == false) {
-                                            ap_get = true;
+                                        if (ip_address_read == false) {
+                                            ip_address_read = true;
 
                                             ip_address = lines[i].Replace("IPv4 Address", "").Replace("(Preferred)", "").Replace(" ", "");
                                             i++;
